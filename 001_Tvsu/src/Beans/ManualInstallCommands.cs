@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Tvsu.Model.Node;
-using Tvsu.Model.Bean;
-using Telrevex.XmlPackageProcessor;
+using Tvt.XmlPackageProcessor;
 
 namespace Tvsu.Beans
 {

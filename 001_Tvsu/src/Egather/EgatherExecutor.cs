@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using Tvsu.Common.Installer;
-using Tvsu.Installer;
 using Tvsu.Egather.Exceptions;
 
 namespace Tvsu.Egather
@@ -210,7 +208,7 @@ namespace Tvsu.Egather
         }
 	public EgatherParser ExecuteEgatherMedium()
         {
-            return ExecuteEgather(egatherPath + EGATHERFILECOMPLETE+".XML", egatherCompleteArgs);
+            return ExecuteEgather(egatherPath + EGATHERFILECOMPLETE+".XML", egatherMediumArgs);
         }
         /// <summary>
         /// Only regional settings, gatherer information and the system summary are probed.

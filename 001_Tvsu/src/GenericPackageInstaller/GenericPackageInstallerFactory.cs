@@ -1,6 +1,6 @@
 using System;
 using Tvsu.Util;
-using Telrevex.XmlPackageProcessor;
+using Tvt.XmlPackageProcessor;
 
 namespace Tvsu.GenericPackageInstaller
 {

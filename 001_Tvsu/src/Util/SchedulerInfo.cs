@@ -1,8 +1,6 @@
 using System;
 
 using Tvsu.Util;
-using Tvsu.Util.Xml;
-using Tvsu.Constants;
 
 using Tvsu.Util.Log;
 
@@ -364,9 +362,9 @@ namespace Tvsu.Util
             {
                 try
                 {
-                    // Case-sensitive, unlike the other keys, so "monday" fails and falls back to
-                    // MONDAY. A numeric string such as "3" still parses.
-                    runon = (int)Enum.Parse(typeof(DaysOfWeek), runonkey, false);  //throws ArgumentException
+                    // Case is ignored, as for the other keys. A numeric string such as "3" also
+                    // parses.
+                    runon = (int)Enum.Parse(typeof(DaysOfWeek), runonkey, true);  //throws ArgumentException
                 }
                 catch (Exception)
                 {
@@ -430,10 +428,10 @@ namespace Tvsu.Util
 			{
                 //Parse out any other parameters like -INCLUDEREBOOT 
                 string aux = null;
+                // Set from the key each time, so a key without the suffix clears it.
+                IncludReboot = false;
                 if (notificationkey.Contains("-INCLUDEREBOOT"))
                 {
-                    // Once this flag is set, Validate never clears it, even when a later key has
-                    // no suffix.
                     IncludReboot = true;
                     // Everything before the first space is taken as the option name, so the suffix
                     // has to come after a space.

@@ -11,7 +11,6 @@ using System.Diagnostics;
 using System.ComponentModel; 
 
 using Tvsu.Beans;
-using Tvsu.Logic;
 using Tvsu.Nls;
 using Tvsu.Util;
 using Tvsu;
@@ -79,6 +78,7 @@ namespace Tvsukernel.Dialogs
 
             // The link keeps a reference to this dialog as its parent.
             hl_policy.MyParent = this;
+            hl_policy.LinkClick = hl_policy_Click;
         }
 
         private void Btn_OK_Click(object sender, RoutedEventArgs e)

@@ -8,9 +8,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.IO;
 
-using Tvt.Lnu.Service.Offers;
 using Tvsu.Environment;
-using Tvsu.Logic;
 using Tvsu.Util;
 using Tvsu.Beans;
 using Tvsukernel.Dialogs;
@@ -354,24 +352,22 @@ namespace Tvsukernel.FlowScreens
         /// </summary>
         private void SetDelinedOffer()
         {
+            // A leading comma lets every id, the first one too, be matched whole as ",id,", so
+            // a declined id 2 is not found inside "12,".
+            string declined = "," + EnvironmentManager.Instance.DeclinedOffer;
+            string offerId = "," + EnvironmentManager.OfferPackage.Id + ",";
             if (bDeclined)
             {
-                // Contains matches the id followed by a comma, so a declined id 2 is also found
-                // inside "12,".
-                if (!EnvironmentManager.Instance.DeclinedOffer.Contains(EnvironmentManager.OfferPackage.Id + ","))
+                if (!declined.Contains(offerId))
                 {
                     EnvironmentManager.Instance.DeclinedOffer += EnvironmentManager.OfferPackage.Id + ",";
                 }
             }
             else
             {
-                // Removes the last id by dropping its trailing comma and cutting back to the
-                // previous comma. For "12,34," the result is "12,". This assumes this offer's id
-                // is the last entry. If DeclinedOffer is empty, Substring throws.
-                EnvironmentManager.Instance.DeclinedOffer = EnvironmentManager.Instance.DeclinedOffer.Substring(0, EnvironmentManager.Instance.DeclinedOffer.Length - 1);
-                EnvironmentManager.Instance.DeclinedOffer =
-                    EnvironmentManager.Instance.DeclinedOffer.Substring(0, EnvironmentManager.Instance.DeclinedOffer.LastIndexOf(",") + 1);
-
+                // Removes this offer's own id wherever it stands. For "12,34," and id 12 the
+                // result is "34,".
+                EnvironmentManager.Instance.DeclinedOffer = declined.Replace(offerId, ",").Substring(1);
             }
         }
 

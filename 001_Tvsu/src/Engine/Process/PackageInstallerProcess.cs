@@ -5,7 +5,6 @@ using Tvsu.Beans;
 using Tvsu.Environment;
 using Tvsu.Util;
 using Tvsu.GenericPackageInstaller;
-using Tvsu.Moniker;
 using Tvt.XmlPackageProcessor;
 using Tvt.FileDownloader;
 using Tvsu.Gur;
@@ -306,14 +305,12 @@ namespace Tvsu.Engine.Process
             CANCELED = true;
         }
 
-        private void SaveStatus()
+        private void SaveStatus(int first)
         {
             logger.Info("Saving status of the updates for the reboot");
             DataBase db = Tvsu.Engine.Process.DataBase.Instance;
-            // Only updates from index totalInstall onward are marked to install after the reboot.
-            // totalInstall counts visible packages only, so when hidden packages come earlier this
-            // index can differ from the list position.
-            for (int i = totalInstall; i < InstallUpdates.Count; i++)
+            // Only updates from list position first onward are marked to install after the reboot.
+            for (int i = first; i < InstallUpdates.Count; i++)
             {
                 Update upd = (Update)InstallUpdates[i];
 				
@@ -538,13 +535,13 @@ namespace Tvsu.Engine.Process
                     {
                         if (update.Package.Reboot.Type == RebootType.BOOT || update.Package.Reboot.Type == RebootType.SHUTDOWN)
                         {
-                            // Status is saved and the resume entry written only when later visible
+                            // Status is saved and the resume entry written only when later
                             // updates are still waiting, so the run can continue after the
                             // restart.
-                            if (totalInstall < InstallUpdates.Count)
+                            if (i + 1 < InstallUpdates.Count)
                             {
                                 logger.Logger.Log(Level.INFO, String.Format("********The package has reboot type forced or shutdown********"));
-                                SaveStatus();
+                                SaveStatus(i + 1);
                                 WriteInRegistry();
                             }
                         }
@@ -710,9 +707,8 @@ namespace Tvsu.Engine.Process
 
         private static void UpdateXML(string title)
         {
-            // Only Windows 8 and later, 6.2 and up, keep the critical-updates file. Note that the
-            // minor check alone also rejects versions like 10.0.
-            if (System.Environment.OSVersion.Version.Major >= 6 && System.Environment.OSVersion.Version.Minor >= 2)
+            // Only Windows 8 and later, 6.2 and up, keep the critical-updates file.
+            if (System.Environment.OSVersion.Version >= new Version(6, 2))
             {
                 string xml = EnvironmentManager.GetAppDataFolder() + @"session\criticalupdates.xml";
                 if (!File.Exists(xml))

@@ -1,0 +1,11 @@
+using System;
+
+namespace Tvsu.Sdk.Event
+{
+    /// <summary>
+    /// An event a process reports to its caller.
+    /// </summary>
+    public interface IEvent
+    {
+    }
+}
