@@ -128,8 +128,9 @@ namespace Tests
         }
 
         [Fact]
-        public void InstalledCriticalUpdateLeavesCriticalUpdatesFile()
+        public void InstalledCriticalUpdateLeavesCriticalUpdatesFileAndKeepsItsInstallerWhenAsked()
         {
+            EnvironmentManager.Instance.KeepInstallerFile = "yes";
             string file = EnvironmentManager.GetAppDataFolder() + @"session\criticalupdates.xml";
             File.WriteAllText(file, "<criticalupdates count=\"2\"><criticalupdate><title>Title critical</title></criticalupdate>"
                 + "<criticalupdate><title>Other</title></criticalupdate></criticalupdates>");
@@ -142,9 +143,11 @@ namespace Tests
                 XElement root = XElement.Load(file.Replace('\\', '/'));
                 Assert.Equal("1", root.Attribute("count").Value);
                 Assert.Equal(new[] { "Other" }, root.Elements("criticalupdate").Select(e => e.Element("title").Value));
+                Assert.True(File.Exists(Path.Combine(critical.LocalPath, "setup.sh")));
             }
             finally
             {
+                EnvironmentManager.Instance.KeepInstallerFile = "NO";
                 File.Delete(file);
             }
         }

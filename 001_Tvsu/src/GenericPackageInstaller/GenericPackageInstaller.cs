@@ -106,15 +106,23 @@ namespace Tvsu.GenericPackageInstaller
             string progArgs = ACTION_PARAM + Quote(command) + ARGS_PARAM + arguments.Replace("\"", "\"\"\"")
                 + DIRECTORY_PARAM + Quote(PackagePath) + INSTALL_TYPE_PARAM + type + TIMEOUT;
             logger.Info(progArgs);
+            ProcessStartInfo startInfo = new ProcessStartInfo(EnvironmentManager.InstallDirectory + windowsService, progArgs);
+            startInfo.WindowStyle = ProcessWindowStyle.Hidden;
+            return Run(startInfo);
+        }
+
+        /// <summary>
+        /// Runs a program and returns its exit code, or -1 when it cannot be started.
+        /// </summary>
+        protected int Run(ProcessStartInfo startInfo)
+        {
+            startInfo.UseShellExecute = false;
             try
             {
-                ProcessStartInfo startInfo = new ProcessStartInfo(EnvironmentManager.InstallDirectory + windowsService, progArgs);
-                startInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                startInfo.UseShellExecute = false;
-                using (Process cmdProcess = Process.Start(startInfo))
+                using (Process process = Process.Start(startInfo))
                 {
-                    cmdProcess.WaitForExit();
-                    return cmdProcess.ExitCode;
+                    process.WaitForExit();
+                    return process.ExitCode;
                 }
             }
             catch (Exception ex)

@@ -43,22 +43,9 @@ namespace Tvsu.GenericPackageInstaller
             string command;
             string arguments;
             SplitCommandLine(commands.ManualInstallCommand, out command, out arguments);
-            try
-            {
-                ProcessStartInfo startInfo = new ProcessStartInfo(command, arguments);
-                startInfo.WorkingDirectory = PackagePath;
-                startInfo.UseShellExecute = false;
-                using (Process process = Process.Start(startInfo))
-                {
-                    process.WaitForExit();
-                    return process.ExitCode;
-                }
-            }
-            catch (Exception ex)
-            {
-                logger.Severe("Error executing command.", ex);
-                return -1;
-            }
+            ProcessStartInfo startInfo = new ProcessStartInfo(command, arguments);
+            startInfo.WorkingDirectory = PackagePath;
+            return Run(startInfo);
         }
     }
 }
