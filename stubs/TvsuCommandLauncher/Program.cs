@@ -16,7 +16,7 @@ namespace TvsuCommandLauncher
 {
     public static class Program
     {
-        private static readonly Regex Switch = new Regex(@"/(execute|arguments|directory|type|timeout|securitycode)(?=\s|$)", RegexOptions.IgnoreCase);
+        private static readonly Regex Switch = new Regex(@"/(execute|arguments|directory|type|timeout)(?=\s|$)", RegexOptions.IgnoreCase);
 
         public static int Main(string[] args)
         {
