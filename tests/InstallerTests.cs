@@ -50,12 +50,13 @@ namespace Tests
         public void ExtractRunsFirstWithPackagePathFilledInAndItsFailureStopsTheInstall()
         {
             Update update = Packages.Make("extract");
-            Packages.Write(update, "extract.sh", "echo extracted >> '" + Packages.OrderFile + "'\nexit 0\n");
-            update.Package.ExtractCommand = @"sh ""%PACKAGEPATH%\extract.sh""";
+            // A quoted argument that holds a blank arrives as one argument.
+            Packages.Write(update, "extract.sh", "echo \"extracted $# ${1##*/}\" >> '" + Packages.OrderFile + "'\nexit 0\n");
+            update.Package.ExtractCommand = @"sh ""%PACKAGEPATH%\extract.sh"" ""%PACKAGEPATH%\out dir""";
             GenericPackageInstaller installer = GenericPackageInstallerFactory.GetInstaller(update);
 
             Assert.True(installer.InstallUpdate());
-            Assert.Equal(new[] { "extracted", "extract" }, Packages.InstallOrder());
+            Assert.Equal(new[] { "extracted 1 out dir", "extract" }, Packages.InstallOrder());
             Assert.Equal(100, installer.Progress);
 
             File.Delete(Packages.OrderFile);

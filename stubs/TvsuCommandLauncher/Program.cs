@@ -1,7 +1,7 @@
 // Stand-in for the command-launcher service (TvsuCommandLauncher.exe). Usage:
 //   /execute C /arguments A /directory D /type T /timeout MS
-// It runs C with A in D, waits at most MS milliseconds and exits with C's exit code; a start
-// failure or a time-out exits -1. The Windows command is turned into one this host runs:
+// It runs C with A in D, an argument quoted in A staying one argument, waits at most MS
+// milliseconds and exits with C's exit code; a start failure or a time-out exits -1. The Windows command is turned into one this host runs:
 // backslashes become slashes, a .exe starts directly (Mono runs managed ones), a script file in D
 // runs as a /bin/sh script, and any other command through /bin/sh. /type INF stands in for a
 // driver install: the .inf is copied into the DriverStore folder beside this program, and a
@@ -21,7 +21,9 @@ namespace TvsuCommandLauncher
         public static int Main(string[] args)
         {
             // Values may hold blanks and quotes, so the line is split on the switch names only.
-            string line = string.Join(" ", args);
+            // Mono has taken the caller's quotes away: an argument that holds a blank is quoted
+            // again, so that its grouping reaches the command, unless it holds a switch name.
+            string line = string.Join(" ", Array.ConvertAll(args, a => (a.Contains(" ") && !Switch.IsMatch(a)) ? "\"" + a + "\"" : a));
             Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             MatchCollection matches = Switch.Matches(line);
             for (int i = 0; i < matches.Count; i++)

@@ -11,7 +11,7 @@ namespace Tvsu.Util
         /// <summary>
         /// Applies "/add|/delete /path HIVE\key\ /key NAME /value V /type sz": /add writes the
         /// string value NAME = V, creating the key; /delete removes the value NAME. The hive is
-        /// HKEY_LOCAL_MACHINE or HKEY_CURRENT_USER. Anything else throws ArgumentException.
+        /// HKEY_LOCAL_MACHINE. Anything else throws ArgumentException.
         /// </summary>
         public static void ExecuteRegistryOperation(string operation)
         {
@@ -29,9 +29,6 @@ namespace Tvsu.Util
             {
                 case "HKEY_LOCAL_MACHINE":
                     hive = Registry.LocalMachine;
-                    break;
-                case "HKEY_CURRENT_USER":
-                    hive = Registry.CurrentUser;
                     break;
                 default:
                     throw new ArgumentException("Unknown registry hive: " + path);
