@@ -15,10 +15,11 @@ namespace Tests
     public class InstallProcessTests : IDisposable
     {
         private const string RUN_KEY = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
+        private const string SETTINGS_KEY = @"HKEY_LOCAL_MACHINE\SOFTWARE\Evritra\System Update\Preferences\UserSettings\General";
 
         public InstallProcessTests()
         {
-            EnvironmentManager.Instance.KeepInstallerFile = "NO";
+            Registry.SetValue(SETTINGS_KEY, "KeepInstallerFile", "NO");
             File.Delete(Packages.OrderFile);
         }
 
@@ -130,7 +131,7 @@ namespace Tests
         [Fact]
         public void InstalledCriticalUpdateLeavesCriticalUpdatesFileAndKeepsItsInstallerWhenAsked()
         {
-            EnvironmentManager.Instance.KeepInstallerFile = "yes";
+            Registry.SetValue(SETTINGS_KEY, "KeepInstallerFile", "yes");
             string file = EnvironmentManager.GetAppDataFolder() + @"session\criticalupdates.xml";
             File.WriteAllText(file, "<criticalupdates count=\"2\"><criticalupdate><title>Title critical</title></criticalupdate>"
                 + "<criticalupdate><title>Other</title></criticalupdate></criticalupdates>");
@@ -147,7 +148,7 @@ namespace Tests
             }
             finally
             {
-                EnvironmentManager.Instance.KeepInstallerFile = "NO";
+                Registry.SetValue(SETTINGS_KEY, "KeepInstallerFile", "NO");
                 File.Delete(file);
             }
         }

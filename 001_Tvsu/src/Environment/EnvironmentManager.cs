@@ -133,7 +133,6 @@ namespace Tvsu.Environment
         public string KeepInstallerFile
         {
             get { return GetSetting("KeepInstallerFile", "NO"); }
-            set { SetSetting("KeepInstallerFile", value); }
         }
 
         /// <summary>
@@ -142,7 +141,6 @@ namespace Tvsu.Environment
         public string ActiveLanguage
         {
             get { return GetSetting("ActiveLanguage", "en"); }
-            set { SetSetting("ActiveLanguage", value); }
         }
 
         private static string GetSetting(string name, string defaultValue)
