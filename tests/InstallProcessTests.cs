@@ -82,17 +82,33 @@ namespace Tests
             Update bios = Packages.Make("bios");
             bios.Package.Severity.Type = SeverityType.BIOS;
             Update first = Packages.Make("first");
+            first.Package.Reboot = null;
             Update reboot = Packages.Make("reboot");
             reboot.Package.Reboot.Type = RebootType.BOOT;
             Update last = Packages.Make("last");
 
             Update[] response = Packages.Run(new PackageInstallerProcess(), new[] { bios, first, reboot, last });
 
-            // BIOS moves to just before the rebooting package, and the run stops after it.
+            // BIOS moves to just before the rebooting package, also past a package with no reboot
+            // information, and the run stops after it.
             Assert.Equal(new[] { "first", "bios", "reboot" }, Packages.InstallOrder());
             Assert.Equal(UpdateStatus.INSTALL_AFTER_REBOOT, last.Status);
             Assert.Equal(UpdateStatus.INSTALL_SUCCESSFUL, reboot.Status);
             Assert.Contains("Tvsu.exe\" CONTINUEINSTALL", (string)Registry.GetValue(RUN_KEY, "ContinueAfterReboot", ""));
+        }
+
+        [Fact]
+        public void InstallerErrorFailsTheUpdateAndRemovesTheResumeEntry()
+        {
+            Update broken = Packages.Make("broken");
+            broken.Package.Reboot.Type = RebootType.BOOT;
+            broken.Package.Install.Cmdline = null;
+            Update last = Packages.Make("last");
+
+            Packages.Run(new PackageInstallerProcess(), new[] { broken, last });
+
+            Assert.Equal(UpdateStatus.INSTALL_FAILED, broken.Status);
+            Assert.Null(Registry.GetValue(RUN_KEY, "ContinueAfterReboot", null));
         }
 
         [Fact]

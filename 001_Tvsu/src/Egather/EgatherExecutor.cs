@@ -151,10 +151,10 @@ namespace Tvsu.Egather
         /// </summary>
         private EgatherParser ExecuteEgather(String fileOutput, String args) {
             int rc = 9;
-            
+            Process[] processlist = new Process[0];
             try
             {
-                Process[] processlist = Process.GetProcesses();
+                processlist = Process.GetProcesses();
                 foreach (Process p in processlist)
                 {
                     // Compares with ignoreCase true, so both "IA" and "ia" match; only the first
@@ -168,6 +168,13 @@ namespace Tvsu.Egather
                 }
             }catch(Exception e){
                 tvsuLogger.Severe("An error occurred while checking if IA is running.");
+            }
+            finally
+            {
+                foreach (Process p in processlist)
+                {
+                    p.Dispose();
+                }
             }
             // The launcher runs with the tool folder as its working directory, which is where the
             // relative file name points.

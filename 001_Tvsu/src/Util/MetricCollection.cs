@@ -46,7 +46,7 @@ namespace Tvsu.Util
             string systemFamily = "";
             string countryCode = "unknown";
             string languageCode = "unknown";
-            bool debugMode = true;
+            bool debugMode = false;
             if (m_MetricCollectionAgent == null)
             {
                 GetSystemInformation(ref mtm, ref systemBrand, ref systemSubBrand, ref systemFamily);
@@ -71,8 +71,9 @@ namespace Tvsu.Util
             {
                 string systemVersion = "";
 
-                ManagementObjectSearcher managementObjSearch = new ManagementObjectSearcher(@"root\CIMV2", @"SELECT * FROM Win32_ComputerSystemProduct");
-                foreach (ManagementObject wmi in managementObjSearch.Get())
+                using (ManagementObjectSearcher managementObjSearch = new ManagementObjectSearcher(@"root\CIMV2", @"SELECT * FROM Win32_ComputerSystemProduct"))
+                using (ManagementObjectCollection wmiResults = managementObjSearch.Get())
+                foreach (ManagementObject wmi in wmiResults)
                 {
                     mtm = (wmi["Name"] as string);
                     systemVersion = (wmi["Version"] as string);

@@ -212,7 +212,8 @@ namespace Tvsu.Engine.Process
                         indexOfBios = i;
                         havebios = true;
                     }
-                    if (upds[i].Package.Reboot.Type == RebootType.BOOT || upds[i].Package.Reboot.Type == RebootType.SHUTDOWN)
+                    if (upds[i].Package.Reboot != null
+                        && (upds[i].Package.Reboot.Type == RebootType.BOOT || upds[i].Package.Reboot.Type == RebootType.SHUTDOWN))
                     {
                         indexOfReboot = i;
                     }
@@ -668,10 +669,15 @@ namespace Tvsu.Engine.Process
                     catch (FileNotFoundException)
                     {
                         logger.Logger.Log( Level.ERROR, string.Format("File not found"));
+                        // The success put in the database above and the resume entry are undone.
+                        CleanRegistry();
+                        database.ChangeStatus(update, UpdateStatus.INSTALL_FAILED);
                     }
                     catch (Exception err)
                     {
                         logger.Logger.Log(Level.ERROR, String.Format("Unknown error ocurred while installing {0}", currentUpdateName), err);
+                        CleanRegistry();
+                        database.ChangeStatus(update, UpdateStatus.INSTALL_FAILED);
                     }
                     finally
                     {
