@@ -18,7 +18,7 @@ namespace Tvsukernel.Logic
     public class HelpManager
     {
         // Local Variable Declarations
-        private Tvsu.Util.Log.TvsuLogger logger = Tvsu.Util.Log.TvsuLogger.Instance;
+        private static Tvsu.Util.Log.TvsuLogger logger = Tvsu.Util.Log.TvsuLogger.Instance;
         #region Constructor
 
         private HelpManager()
@@ -117,10 +117,17 @@ namespace Tvsukernel.Logic
             }
             catch (Exception ex)
             {
-                // If the start fails, the exception is written to the console only. The caller is
-                // not told, and no help appears.
-                Console.WriteLine("Exception Occurred :{0},{1}", ex.Message, ex.StackTrace.ToString());
+                // If the start fails, the exception is logged. The caller is not told, and no
+                // help appears.
+                logger.Severe("The help could not be opened.", ex);
 
+            }
+            finally
+            {
+                if (helpProcess != null)
+                {
+                    helpProcess.Dispose();
+                }
             }
         }
 
@@ -139,8 +146,15 @@ namespace Tvsukernel.Logic
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception Occurred :{0},{1}", ex.Message, ex.StackTrace.ToString());
+                logger.Severe("The help could not be opened.", ex);
 
+            }
+            finally
+            {
+                if (helpProcess != null)
+                {
+                    helpProcess.Dispose();
+                }
             }
         }
         #endregion
