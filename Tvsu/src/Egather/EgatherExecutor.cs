@@ -50,7 +50,7 @@ namespace Tvsu.Egather
         /// Uses its own output name, so a minimal run leaves the complete report in place.
         /// </summary>
         private static String egatherMinimalArgs = "-filename\"" + egatherPath + EgatherExecutor.EGATHERFILEMIN + "\" -probes REGIONAL_SETTINGS GATHERER_INFORMATION SYSTEM_SUMMARY -local";
-        private Tvsu.Util.Log.TvsuLogger tvsuLogger = (Tvsu.Util.Log.TvsuLogger)Tvsu.Util.Log.TvsuLogger.Instance;
+        private Tvsu.Util.Log.TvsuLogger tvsuLogger = Tvsu.Util.Log.TvsuLogger.Instance;
 
         public EgatherExecutor()
         {
@@ -82,7 +82,7 @@ namespace Tvsu.Egather
                 cmdProcess.StartInfo = startInfo;
 
                 tvsuLogger.Info(progArgs);
-                tvsuLogger.Info("FileName Path: " + cmdProcess.StartInfo.FileName.ToString());
+                tvsuLogger.Info("FileName Path: " + cmdProcess.StartInfo.FileName);
 
                 // WaitForExit with no timeout blocks until the launcher exits, so the caller is
                 // held for as long as the launcher runs.
@@ -126,7 +126,7 @@ namespace Tvsu.Egather
                 
                 startInfo.WindowStyle = ProcessWindowStyle.Normal;
                 cmdProcess.StartInfo = startInfo;
-                tvsuLogger.Info("\nFileName Path: {0}\n" + cmdProcess.StartInfo.FileName.ToString());
+                tvsuLogger.Info("\nFileName Path: {0}\n" + cmdProcess.StartInfo.FileName);
                 cmdProcess.Start();
                 while (!cmdProcess.HasExited)
                 {
@@ -166,7 +166,7 @@ namespace Tvsu.Egather
                         break;
                     }
                 }
-            }catch(Exception e){
+            }catch(Exception){
                 tvsuLogger.Severe("An error occurred while checking if IA is running.");
             }
             finally

@@ -105,7 +105,7 @@ namespace Tvsu.Util
                     systemFamily = "";
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             };
         }

@@ -427,7 +427,7 @@ namespace Tvsu.Util
 			try
 			{
                 //Parse out any other parameters like -INCLUDEREBOOT 
-                string aux = null;
+                string optionName = null;
                 // Set from the key each time, so a key without the suffix clears it.
                 IncludReboot = false;
                 if (notificationkey.Contains("-INCLUDEREBOOT"))
@@ -435,14 +435,14 @@ namespace Tvsu.Util
                     IncludReboot = true;
                     // Everything before the first space is taken as the option name, so the suffix
                     // has to come after a space.
-                    aux = notificationkey.Substring(0, notificationkey.IndexOf(" "));                    
+                    optionName = notificationkey.Substring(0, notificationkey.IndexOf(" "));                    
                 }
                 else
                 {
-                    aux = notificationkey;
+                    optionName = notificationkey;
                 }
 
-                NotifyOptionsEnum n = (NotifyOptionsEnum)Enum.Parse(typeof(NotifyOptionsEnum), aux, true);  //throws ArgumentException
+                NotifyOptionsEnum n = (NotifyOptionsEnum)Enum.Parse(typeof(NotifyOptionsEnum), optionName, true);  //throws ArgumentException
                 notification = (int)n;
             }
 			catch(Exception)

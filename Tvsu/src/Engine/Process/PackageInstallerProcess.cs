@@ -30,7 +30,7 @@ namespace Tvsu.Engine.Process
 
         private int progressBeforeInstalling = 0;
 
-        private bool CANCELED = false;
+        private bool canceled = false;
 
         private ArrayList InstallUpdates;
 
@@ -40,7 +40,7 @@ namespace Tvsu.Engine.Process
 		
 		private DataBase database = null;
         private string currentUpdateName = null;
-        private static readonly string RUN_ONCE = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run\";
+        private static readonly string RUN_KEY = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run\";
         private static readonly string CONTINUE_AFTER_REBOOT = "ContinueAfterReboot";
         private static readonly string TVSU = @"Tvsu.exe"" CONTINUEINSTALL";
         private static readonly string SHOWGUI = " SHOWGUI";
@@ -48,7 +48,7 @@ namespace Tvsu.Engine.Process
         private string ProcessName = "PackageInstallerProcess";
         private Tvsu.Util.Log.TvsuLogger logger = Tvsu.Util.Log.TvsuLogger.Instance;
         private Tvsu.GenericPackageInstaller.GenericPackageInstaller currentInstaller = null;
-        private Update[] tempUpds;
+        private Update[] requestedUpdates;
 		
         public PackageInstallerProcess()
         {
@@ -60,14 +60,14 @@ namespace Tvsu.Engine.Process
             get
             {
 
-                InstallProcessEvent _progress = new InstallProcessEvent();
-                _progress.CurrentDescriptionInstalling = currentUpdateName;
-                _progress.CurrentUpdateInstalled = totalInstall;
+                InstallProcessEvent progressEvent = new InstallProcessEvent();
+                progressEvent.CurrentDescriptionInstalling = currentUpdateName;
+                progressEvent.CurrentUpdateInstalled = totalInstall;
                 // Hidden packages are left out of the total shown, while the progress split below
                 // divides by every queued update, hidden or not.
-                _progress.TotalUpdatesToInstall = CountUpdateToShow(InstallUpdates);
-                _progress.ProcessName = ProcessName;
-                _progress.GroupProcessName = groupProcessName;
+                progressEvent.TotalUpdatesToInstall = CountUpdateToShow(InstallUpdates);
+                progressEvent.ProcessName = ProcessName;
+                progressEvent.GroupProcessName = groupProcessName;
                 //as progress is sent for a specific package, we need to calculate the total progress
                 int progressOfInstallation = (currentInstaller == null) ? 0 : currentInstaller.Progress;
                 if (InstallUpdates != null && InstallUpdates.Count > 0)
@@ -82,14 +82,14 @@ namespace Tvsu.Engine.Process
                     // progressBeforeInstalling rises by 2 in PreProcess (three times), in Start
                     // and in InstallNewUpdates, which adds up to a fixed 10 points before
                     // installing starts.
-                    _progress.Progress = progressOfPreviousUpdates + progressPerUpdate + progressBeforeInstalling;
+                    progressEvent.Progress = progressOfPreviousUpdates + progressPerUpdate + progressBeforeInstalling;
                 }
                 else
                 {
-                    _progress.Progress = progressBeforeInstalling;
+                    progressEvent.Progress = progressBeforeInstalling;
                 }
-                Console.WriteLine("+++++++++++++++++++++Progress: " + _progress.Progress);
-                return _progress;
+                Console.WriteLine("+++++++++++++++++++++Progress: " + progressEvent.Progress);
+                return progressEvent;
             }
         }
 
@@ -116,7 +116,7 @@ namespace Tvsu.Engine.Process
                 InstallUpdates = new ArrayList(session.UpdateRequest);
                 // Keeps the caller's order and objects for PostProcess, so the response lists
                 // updates in request order no matter how they are reordered below.
-                tempUpds = InstallUpdates.ToArray(typeof(Update)) as Update[];
+                requestedUpdates = InstallUpdates.ToArray(typeof(Update)) as Update[];
                 // The coreq engine settles the install order first, and OrderPackage then only
                 // adjusts where the BIOS package sits within that order.
                 CoreqEngine coreqEngine = new OrderOfInstallProcessor();
@@ -149,12 +149,12 @@ namespace Tvsu.Engine.Process
 		
         public override void PostProcess()
         {
-            ArrayList arr = new ArrayList();
-            if (tempUpds != null)
+            ArrayList response = new ArrayList();
+            if (requestedUpdates != null)
             {
-                if (tempUpds.Length > 0)
+                if (requestedUpdates.Length > 0)
                 {
-                    foreach (Update u in tempUpds)
+                    foreach (Update u in requestedUpdates)
                     {
                         // Any update still in the pick list was never reached, for example after a
                         // cancel or a break for reboot, so it is reported as a failed install.
@@ -164,13 +164,13 @@ namespace Tvsu.Engine.Process
                         }
                     }
                 }
-                arr.AddRange(tempUpds);
+                response.AddRange(requestedUpdates);
             }
             if (DeferredUpdates != null)
             {
-                arr.AddRange(DeferredUpdates);
+                response.AddRange(DeferredUpdates);
             }
-            session.UpdateResponse = arr;
+            session.UpdateResponse = response;
         }
 
         public override void Start()
@@ -303,13 +303,12 @@ namespace Tvsu.Engine.Process
 
         public override void Cancel()
         {
-            CANCELED = true;
+            canceled = true;
         }
 
         private void SaveStatus(int first)
         {
             logger.Info("Saving status of the updates for the reboot");
-            DataBase db = Tvsu.Engine.Process.DataBase.Instance;
             // Only updates from list position first onward are marked to install after the reboot.
             for (int i = first; i < InstallUpdates.Count; i++)
             {
@@ -327,10 +326,10 @@ namespace Tvsu.Engine.Process
             // User-started or default-update runs get SHOWGUI added, so the resumed run after
             // restart shows its window.
             if (!EnvironmentManager.PackageFromUser && !EnvironmentManager.BDefaultUpdate)
-				RegistryUtil.ExecuteRegistryOperation(@"/add /path " + RUN_ONCE + " /key " + CONTINUE_AFTER_REBOOT + " /value \"" + EnvironmentManager.InstallDirectory + TVSU + " /type sz");
+				RegistryUtil.ExecuteRegistryOperation(@"/add /path " + RUN_KEY + " /key " + CONTINUE_AFTER_REBOOT + " /value \"" + EnvironmentManager.InstallDirectory + TVSU + " /type sz");
             else
             {
-                RegistryUtil.ExecuteRegistryOperation(@"/add /path " + RUN_ONCE + " /key " + CONTINUE_AFTER_REBOOT + " /value \"" + EnvironmentManager.InstallDirectory + TVSU + SHOWGUI + " /type sz");
+                RegistryUtil.ExecuteRegistryOperation(@"/add /path " + RUN_KEY + " /key " + CONTINUE_AFTER_REBOOT + " /value \"" + EnvironmentManager.InstallDirectory + TVSU + SHOWGUI + " /type sz");
             }
             #endregion
             // On Windows 8 a ShowDesktop shortcut is copied into the common Startup folder. An
@@ -357,7 +356,7 @@ namespace Tvsu.Engine.Process
             System.Environment.CurrentDirectory = EnvironmentManager.InstallDirectory;
             logger.Info("Cleaning the registry");
             // Add this line to clean registry items when Tvsu exits because of some errors, including dependency checking failure,update install failure, et.,al.
-            RegistryUtil.ExecuteRegistryOperation(@"/delete /path " + RUN_ONCE + " /key " + CONTINUE_AFTER_REBOOT + " /value \"" + EnvironmentManager.InstallDirectory + TVSU + " /type sz");
+            RegistryUtil.ExecuteRegistryOperation(@"/delete /path " + RUN_KEY + " /key " + CONTINUE_AFTER_REBOOT + " /value \"" + EnvironmentManager.InstallDirectory + TVSU + " /type sz");
             if (File.Exists(fileName))
             {
                 try
@@ -448,12 +447,12 @@ namespace Tvsu.Engine.Process
             return false;
         }
 
-        private bool CoreqInstallFailed(Update[] up)
+        private bool CoreqInstallFailed(Update[] coreqs)
         { 
             bool failed = false;
-            if (up != null)
+            if (coreqs != null)
             {
-                foreach(Update u in up)
+                foreach(Update u in coreqs)
                 {
                     // Checks recursively down the coreq tree. One failed download or install
                     // anywhere in it fails the caller.
@@ -482,16 +481,16 @@ namespace Tvsu.Engine.Process
             for (int i = 0; i < InstallUpdates.Count; i++)
             {
                 // Get the update
-                Update upd1_ = (Update)InstallUpdates[i];
+                Update update = (Update)InstallUpdates[i];
 
                 // Check the coreq update
-                if (upd1_ != null &&
-                    (upd1_.Status == UpdateStatus.DOWNLOAD_FAILED || upd1_.Status == UpdateStatus.INSTALL_FAILED) )
+                if (update != null &&
+                    (update.Status == UpdateStatus.DOWNLOAD_FAILED || update.Status == UpdateStatus.INSTALL_FAILED) )
                 {
                     continue;
                 }
 
-                if (CANCELED)
+                if (canceled)
                 {
                     logger.Logger.Log( Level.INFO, "Canceling the intallation process ...");
                     // After a cancel, this update and every later one is recorded as failed, and
@@ -509,8 +508,7 @@ namespace Tvsu.Engine.Process
                     EgatherManager.InvalidateEgather();
                     break;
                 }
-				
-			    Update update = (Update)InstallUpdates[i];
+
                 if (!update.Package.Hide)
                 {
                     totalInstall++;
@@ -541,7 +539,7 @@ namespace Tvsu.Engine.Process
                             // restart.
                             if (i + 1 < InstallUpdates.Count)
                             {
-                                logger.Logger.Log(Level.INFO, String.Format("********The package has reboot type forced or shutdown********"));
+                                logger.Logger.Log(Level.INFO, "********The package has reboot type forced or shutdown********");
                                 SaveStatus(i + 1);
                                 WriteInRegistry();
                             }
@@ -579,20 +577,18 @@ namespace Tvsu.Engine.Process
                         ArrayList downloadedFiles = new ArrayList();
                         FillArrayList(downloadedFiles, update);
                         bool isCritical = false;
-                        string updTitle = update.Title;
-                        string t_UpdateId = update.Id;
-                        string t_Type = "";
+                        string severity = "";
                         switch (update.Package.Severity.Type)
                         {
                             case SeverityType.CRITICAL_UPDATES:
-                                t_Type = "Critical";
+                                severity = "Critical";
                                 isCritical = true;
                                 break;
                             case SeverityType.RECOMMENDED_UPDATES:
-                                t_Type = "Recommended";
+                                severity = "Recommended";
                                 break;
                             case SeverityType.OPTIONAL_UPDATES:
-                                t_Type = "Optional";
+                                severity = "Optional";
                                 break;
 
                         }
@@ -606,16 +602,16 @@ namespace Tvsu.Engine.Process
                         {
                             if (SeverityType.BIOS == update.Package.Severity.Type)
                             {
-                                Tvsu.Util.MetricCollection.InstallOffer("Success", t_UpdateId);
+                                Tvsu.Util.MetricCollection.InstallOffer("Success", update.Id);
                             }
                             else
                             {
-                                Tvsu.Util.MetricCollection.InstallUpdate(Tvsu.Util.MetricCollection.LaunchMode, t_UpdateId, t_Type, "Success");
+                                Tvsu.Util.MetricCollection.InstallUpdate(Tvsu.Util.MetricCollection.LaunchMode, update.Id, severity, "Success");
                             }
                             successInstall++;
                             if (isCritical)
                             {
-                                UpdateXML(updTitle);
+                                UpdateXML(update.Title);
                             }
 
                             logger.Logger.Log( Level.INFO, string.Format("Update {0} was installed successfully", update.Title));
@@ -646,11 +642,11 @@ namespace Tvsu.Engine.Process
 
                             if (SeverityType.BIOS == update.Package.Severity.Type)
                             {
-                                Tvsu.Util.MetricCollection.InstallOffer("Failure", t_UpdateId);
+                                Tvsu.Util.MetricCollection.InstallOffer("Failure", update.Id);
                             }
                             else
                             {
-                                Tvsu.Util.MetricCollection.InstallUpdate(Tvsu.Util.MetricCollection.LaunchMode, t_UpdateId, t_Type, "Failure");
+                                Tvsu.Util.MetricCollection.InstallUpdate(Tvsu.Util.MetricCollection.LaunchMode, update.Id, severity, "Failure");
                             }
 
                             // Failures also raise successInstall, so the Windows 8 registry reset
@@ -668,7 +664,7 @@ namespace Tvsu.Engine.Process
                     }
                     catch (FileNotFoundException)
                     {
-                        logger.Logger.Log( Level.ERROR, string.Format("File not found"));
+                        logger.Logger.Log( Level.ERROR, "File not found");
                         // The success put in the database above and the resume entry are undone.
                         CleanRegistry();
                         database.ChangeStatus(update, UpdateStatus.INSTALL_FAILED);
