@@ -21,7 +21,7 @@ namespace Tests
         public void RecordJoinsPathWithOneBackslashAndRejectsEmptySetterValues()
         {
             HttpFileDownloadInfo info = new HttpFileDownloadInfo(@"C:\Updates", "patch.zip", HttpStatusCode.NotModified, new DateTime(2020, 1, 2));
-            Assert.Equal(@"C:\Updates\patch.zip", info.AbsoulteFileName);
+            Assert.Equal(@"C:\Updates\patch.zip", info.AbsoluteFileName);
             Assert.Equal(HttpStatusCode.NotModified, info.HttpStatus);
             Assert.Throws<ArgumentNullException>(() => info.HttpStatus = null);
             Assert.Throws<ArgumentNullException>(() => info.DateLastModified = null);

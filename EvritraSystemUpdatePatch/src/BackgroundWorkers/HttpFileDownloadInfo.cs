@@ -65,7 +65,7 @@ namespace Evritra.SystemUpdatePatch.BackgroundWorkers
 		/// Joined with a single backslash and no normalising, so "C:\Updates" and "patch.zip" give
 		/// "C:\Updates\patch.zip". A null part counts as empty, giving "\patch.zip".
 		/// </summary>
-		public string AbsoulteFileName
+		public string AbsoluteFileName
 		{
 			get
 			{

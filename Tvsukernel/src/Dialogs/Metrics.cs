@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
-using System.Diagnostics;
 using System.ComponentModel; 
 
 using Tvsu.Beans;
@@ -87,14 +86,14 @@ namespace Tvsukernel.Dialogs
             if (EnvironmentManager.IsMetricsEnabledByPolicy() == null)
             {
                 string strStateChange = "";
-                bool bChagned = false;
+                bool bChanged = false;
                 // Settings are written and the metrics status is updated only when the value
                 // actually changes. Pressing OK without a change does nothing.
                 if (cb_accept.IsChecked == true)
                 {
                     if (EnvironmentManager.Instance.MetricsEnabled != "YES")
                     {
-                        bChagned = true;
+                        bChanged = true;
                         strStateChange = "Enabled";
                         EnvironmentManager.Instance.MetricsEnabled = "YES";
                     }
@@ -103,12 +102,12 @@ namespace Tvsukernel.Dialogs
                 {
                     if (EnvironmentManager.Instance.MetricsEnabled != "NO")
                     {
-                        bChagned = true;
+                        bChanged = true;
                         strStateChange = "Disabled";
                         EnvironmentManager.Instance.MetricsEnabled = "NO";
                     }
                 }
-                if (bChagned)
+                if (bChanged)
                 {
                     Tvsu.Util.MetricCollection.UpdateMetricsStatus(strStateChange);
                 }
@@ -142,31 +141,31 @@ namespace Tvsukernel.Dialogs
             // Traditional picks Hong Kong or Taiwan from the current culture.
             string curLan = Tvsu.Environment.EnvironmentManager.Instance.ActiveLanguage.ToLower();
             string strUrl = "";
-            if("ko" == curLan.ToLower())
+            if("ko" == curLan)
             {
                 strUrl = "http://www.vendor.example/privacy/kr/";
             }
-            else if ("da" == curLan.ToLower())
+            else if ("da" == curLan)
             {
                 strUrl = "http://www.vendor.example/privacy/dk/";
             }
-            else if ("pt" == curLan.ToLower())
+            else if ("pt" == curLan)
             {
                 strUrl = "http://www.vendor.example/privacy/br/pt/";
             }
-            else if ("sv" == curLan.ToLower())
+            else if ("sv" == curLan)
             {
                 strUrl = "http://www.vendor.example/privacy/se/sv/";
             }
-            else if ("en" == curLan.ToLower())
+            else if ("en" == curLan)
             {
                 strUrl = "http://www.vendor.example/privacy/us/";
             }
-            else if ("chs" == curLan.ToLower())
+            else if ("chs" == curLan)
             {
                 strUrl = "http://www.vendor.example/privacy/cn/";
             }
-            else if ("cht" == curLan.ToLower())
+            else if ("cht" == curLan)
             {
                 if ("zh-hk" == System.Globalization.CultureInfo.CurrentCulture.Name.ToLower())
                 {

@@ -145,7 +145,7 @@ namespace Tvsukernel.FlowScreens
                 rb_no.IsChecked = true;
             }
             // Restores a decline made on an earlier visit. Checking cb_decline here also runs
-            // cb_decline_Checked, which calls SetDelinedOffer; the Contains test there stops the
+            // cb_decline_Checked, which calls SetDeclinedOffer; the Contains test there stops the
             // id from being added twice.
             if (bDeclined)
             {
@@ -292,8 +292,8 @@ namespace Tvsukernel.FlowScreens
 
             // An absolute file URI is needed. If the image file does not exist, loading the bitmap
             // can throw and the constructor fails.
-            BitmapImage imgSou = new BitmapImage(new Uri(imgPath, UriKind.Absolute));
-            img_ad.Source = imgSou;
+            BitmapImage imgSource = new BitmapImage(new Uri(imgPath, UriKind.Absolute));
+            img_ad.Source = imgSource;
             cb_decline.Content = ResourceManager.GetString("EvritraOffer_DECLINE");
 
         }
@@ -344,13 +344,13 @@ namespace Tvsukernel.FlowScreens
                 rb_no.IsEnabled = true;
                 bDeclined = false;
             }
-            SetDelinedOffer();
+            SetDeclinedOffer();
         }
 
         /// <summary>
         /// DeclinedOffer is a list of offer ids, each followed by a comma, for example "12,34,".
         /// </summary>
-        private void SetDelinedOffer()
+        private void SetDeclinedOffer()
         {
             // A leading comma lets every id, the first one too, be matched whole as ",id,", so
             // a declined id 2 is not found inside "12,".
